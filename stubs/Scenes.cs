@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        // The host's: builds the scene of a build index, or returns false where there is none.
+        // Set by the host: builds a build index's scene, or returns false where there is none.
         public static Func<int, bool> loader;
         static int active;
         static int? asked;
