@@ -88,10 +88,13 @@ public static class Physics2D
             t.position = new(t.position.x + body.velocity.x * step, t.position.y + body.velocity.y * step, t.position.z);
             foreach (var own in colliders.Where(c => c.gameObject == body.gameObject && !c.isTrigger))
             {
-                foreach (var ground in colliders.Where(c => !c.isTrigger && !HasBody(c) && Overlap(own.bounds, c.bounds) is { x: > 0, y: > 0 }))
+                foreach (var ground in colliders.Where(c => !c.isTrigger && !HasBody(c)))
                 {
                     // Pushed out along the shorter overlap, losing that part of its velocity.
-                    Vector2 o = Overlap(own.bounds, ground.bounds);
+                    if (Overlap(own.bounds, ground.bounds) is not { x: > 0, y: > 0 } o)
+                    {
+                        continue;
+                    }
                     if (o.x < o.y)
                     {
                         t.position.x += t.position.x < ground.transform.position.x ? -o.x : o.x;
