@@ -41,7 +41,7 @@ public static class Program
         }
         for (int i = 0; i < frames; i++)
         {
-            Engine.Frame(words.Skip(1).ToArray());
+            Engine.Frame(words[1..]);
         }
 
         GameObject camera = GameObject.Find("Main Camera");
